@@ -1,0 +1,98 @@
+using UnityEngine;
+
+/// <summary>
+/// Single-button notice pop-up that dismisses back to the map.
+/// </summary>
+public class StagesPopUp4 : MonoBehaviour {
+
+	GameObject camGo;
+    Camera cam;
+    bool touchEnabled;
+	GameObject okButton;
+	string touchedButton;
+	
+	// Use this for initialization
+	void Awake () {
+        // Restores normal time when the pop-up loads, in case an earlier scene left time scaled or
+        // paused.
+        Time.timeScale = 1.0f;
+        okButton = GameObject.Find(this.name+"/popup_button_ok");
+        // Touches are mapped through the overlay camera, which must exist by this name when Awake
+        // runs.
+        camGo = GameObject.Find("OverlayCamera");
+        cam = camGo.GetComponent<Camera>();
+	}
+	
+    public void show () {
+        touchEnabled = true;
+        base.gameObject.SetActive(true);
+    }
+
+    public void hide () {
+        touchEnabled = false;
+        base.gameObject.SetActive(false);
+    }
+
+    void Update () {
+        if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android) {
+            if (Input.touchCount > 0) {
+                if (Input.GetTouch(0).phase == TouchPhase.Began) {
+                    checkTouch(Input.GetTouch(0).position, Input.GetTouch(0).phase);
+                }
+                else if (Input.GetTouch(0).phase == TouchPhase.Ended) {
+                    checkTouch(Input.GetTouch(0).position, Input.GetTouch(0).phase);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// The OK action runs only if the touch began and ended on the button.
+    /// </summary>
+    void checkTouch (Vector2 pos, TouchPhase phase) {
+        // touch disabled
+        if (!touchEnabled) {
+            return;
+        }
+        Vector3 wp = cam.ScreenToWorldPoint(pos);
+        Vector2 touchPos = new Vector2 (wp.x, wp.y);
+        Collider2D hit = Physics2D.OverlapPoint(touchPos);
+
+        if (hit) {
+            if (phase == TouchPhase.Began) {
+                touchedButton = hit.transform.gameObject.name;
+            }
+            // touch moved in/out of button
+            if (phase == TouchPhase.Ended && touchedButton != hit.transform.gameObject.name) resetButtons();
+
+            switch (hit.transform.gameObject.name) {
+                case "popup_button_ok":
+                    if (phase == TouchPhase.Began) {
+                        hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(.7f,.7f,.7f,1);
+                    }
+                    else if (phase == TouchPhase.Ended) {
+                        hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1,1,1,1);
+                        if (touchedButton == hit.transform.gameObject.name) {
+                            hide();
+                            // Hands input back to the map, which stays blocked while the pop-up is
+                            // up.
+                            Map.instance.enableTouch();
+                        }
+                    }
+                    break;
+                default:
+                    resetButtons();
+                    break;
+            }
+        }
+        // touched nothing
+        else if (!hit) {
+            resetButtons();
+        }
+    }
+
+    void resetButtons () {
+        okButton.GetComponent<SpriteRenderer>().color = new Color(1,1,1,1);
+    }
+
+}
