@@ -14,6 +14,8 @@ public static partial class Scenes
     {
         Engine.scenes["Main"] = FirstScene;
         Engine.scenes["StartScreen"] = StartScreen;
+        Engine.scenes["Map"] = Map;
+        Engine.scenes["Game"] = Game;
         foreach (string picture in SharePictures) Engine.assets[picture] = new Texture2D { name = picture };
         foreach (string prefab in new[] { "bird", "fish", "food", "trainSignal" }) Engine.assets[prefab] = Engine.Prefab(prefab);
     }
