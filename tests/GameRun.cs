@@ -43,6 +43,22 @@ public sealed class GameRun
         return this;
     }
 
+    /// <summary>From the start screen through the map onto a stage's button (0: the remix button).</summary>
+    public GameRun ToStage(int id)
+    {
+        return Do("wait 3\ntap play_btn\nwait 1\ntap " + (id == 0 ? "remixButton" : "stageButton" + id) + "\nwait 0.1");
+    }
+
+    /// <summary>A private field of a script, read or set, for the rules that have no other way in.</summary>
+    public static object Field(object script, string field, object value = null)
+    {
+        FieldInfo f = script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+        if (value != null) f.SetValue(script, value);
+        return f.GetValue(script);
+    }
+
+    public int Count(string text) { return Lines.Count(l => l.Contains(text)); }
+
     public string Output { get { return string.Join("\n", Lines); } }
 
     /// <summary>The report lines from the first one that contains the mark on.</summary>
@@ -61,6 +77,38 @@ public sealed class GameRun
     {
         Vector3 p = Session.ScreenPoint(Object(path).transform.position);
         Engine.Frame(new UnityEngine.Touch { position = new Vector2(p.x, p.y), phase = phase });
+    }
+
+    /// <summary>The live components of that type in the scene, without adding any.</summary>
+    public static List<T> All<T>() where T : Component
+    {
+        return Engine.objects.Where(go => go.activeInHierarchy).Select(go => go.Find<T>()).Where(c => c != null).ToList();
+    }
+
+    /// <summary>The monk's lean, -180..180, positive to the left.</summary>
+    public static float Lean()
+    {
+        GameCore core = GameCore.instance;
+        StageMaster[] stages = { null, core.stage1, core.stage2, core.stage3, core.stage4, core.stage5, core.stage6, core.stage7, core.stage8 };
+        float z = core.currStageId == 0 ? StageRemix.currMonkRotation : stages[core.currStageId].getMonk().transform.eulerAngles.z;
+        return z > 180 ? z - 360 : z;
+    }
+
+    /// <summary>
+    /// A player who keeps the monk up for that long: one finger on the half of the screen that
+    /// leans him back, and a second finger whenever jump says so.
+    /// </summary>
+    public void Balance(float seconds, Func<bool> jump = null)
+    {
+        for (int i = 0, frames = (int)(seconds * 30); i < frames; i++)
+        {
+            float x = Lean() > 0 ? Screen.width * 0.75f : Screen.width * 0.25f;
+            TouchPhase phase = i == 0 ? TouchPhase.Began : i == frames - 1 ? TouchPhase.Ended : TouchPhase.Moved;
+            int fingers = jump != null && jump() ? 2 : 1;
+            UnityEngine.Touch[] touches = new UnityEngine.Touch[fingers];
+            for (int f = 0; f < fingers; f++) touches[f] = new UnityEngine.Touch { position = new Vector2(x, Screen.height / 2f), phase = phase, fingerId = f };
+            Engine.Frame(touches);
+        }
     }
 
     public void NoErrors()

@@ -93,8 +93,8 @@ public class StartScreenTests
         GameRun.Fresh(() =>
         {
             GameRun run = new GameRun().Do("wait 3\ntap share_btn");
-            Assert.Contains("share sheet: Share | Balance of the Shaolin | \"Balance of the Shaolin\" Can you master the Balance? "
-                + GlobalData.APP_LINK_PLAYSTORE + " | picture ShareApp", run.Output);
+            Assert.Contains("share sheet: Share | " + GlobalData.APP_SHARE_MAIL_SUBJECT + " | " + (GlobalData.APP_SHARE_TEXT + GlobalData.APP_LINK_PLAYSTORE).Replace("\n", " ")
+                + " | picture ShareApp", run.Output);
         });
     }
 

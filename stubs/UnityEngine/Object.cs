@@ -21,6 +21,7 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             GameObject clone = ((GameObject)original).Clone(null);
+            clone.name = original.name + "(Clone)";
             clone.transform.position = position;
             clone.transform.rotation = rotation;
             Engine.Wake(clone);

@@ -104,9 +104,21 @@ namespace UnityEngine
 
     public enum FilterMode { Point, Bilinear, Trilinear }
 
+    /// <summary>A text on the screen; each new text shown is reported.</summary>
     public class GUIText : Behaviour
     {
-        public string text = "";
+        string shown = "";
+
+        public string text
+        {
+            get { return shown; }
+            set
+            {
+                if (value != shown && value != "") Engine.Report("text " + name + ": " + value.Replace("\n", " "));
+                shown = value;
+            }
+        }
+
         public int fontSize;
         public Vector2 pixelOffset;
         public Color color = new Color(1, 1, 1, 1);
