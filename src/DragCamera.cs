@@ -2,13 +2,14 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The map's main camera. A one-finger horizontal drag scrolls the map between its left end (x 0)
+/// The map's main camera. A one-finger horizontal drag scrolls the map between its left end (minX)
 /// and maxX and tells the Map it is scrolling, so the release is not taken as a tap. A touch that
 /// starts on one of uiGameObjects, as seen through the UI camera, does not scroll.
 /// </summary>
 public class DragCamera : MonoBehaviour {
 	
 	public List<GameObject> uiGameObjects = new List<GameObject>();
+	public float minX;
 	public float maxX;
 	
 	// A finger has to move this many pixels before the map scrolls.
@@ -44,7 +45,9 @@ public class DragCamera : MonoBehaviour {
 				Map.instance.mapScrolling();
 			}
 			if(scrolling) {
-				Map.instance.isScrolling = true;
+				// Not on the release: the Map clears isScrolling on the touch after it, which then
+				// would be lost.
+				if(touch.phase == TouchPhase.Moved) Map.instance.isScrolling = true;
 				// pixels to world units through the camera's orthographic height
 				setXPos(camStartX - moved * 2 * camera.orthographicSize / Screen.height);
 			}
@@ -58,17 +61,17 @@ public class DragCamera : MonoBehaviour {
 	}
 	
 	public void setXPos(float x) {
-		transform.position = new Vector3(Mathf.Clamp(x, 0, maxX), transform.position.y, transform.position.z);
+		transform.position = new Vector3(Mathf.Clamp(x, minX, maxX), transform.position.y, transform.position.z);
 	}
 	
 	public void moveTo(float x, float time) {
-		iTween.MoveTo(gameObject, iTween.Hash("x", Mathf.Clamp(x, 0, maxX), "easeType", "easeOutQuad", "time", time));
+		iTween.MoveTo(gameObject, iTween.Hash("x", Mathf.Clamp(x, minX, maxX), "easeType", "easeOutQuad", "time", time));
 	}
 	
 	/// <summary>
-	/// 0 at the map's left end, 1 at maxX.
+	/// 0 at the map's left end (minX), 1 at maxX.
 	/// </summary>
 	public float getPrecPosition() {
-		return maxX == 0 ? 0 : transform.position.x / maxX;
+		return maxX == minX ? 0 : (transform.position.x - minX) / (maxX - minX);
 	}
 }

@@ -256,6 +256,10 @@ public class Map : MonoBehaviour
 			touchEnabled = false;
 			showStageMastered();
 		}
+		else if(showBuyPopUpAfterGame)
+		{
+			StartCoroutine(showBuyPopup(1));
+		}
 		else
 		{
 			// enable user input
