@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class iTween : MonoBehaviour
@@ -149,6 +150,7 @@ public class iTween : MonoBehaviour
         }
         if (!began)
         {
+            if (Repeats()) { Stop(this); return; }
             began = true;
             Begin();
             Call("onstart", null);
@@ -164,6 +166,16 @@ public class iTween : MonoBehaviour
             Stop(this);
             Call("oncomplete", null);
         }
+    }
+
+    /// <summary>As in iTween, a tween the same as one already running on the object is dropped when it would start (scripts start some every frame).</summary>
+    bool Repeats()
+    {
+        foreach (iTween t in Tweens(gameObject))
+            if (t != this && t.began && kind != Kind.Value && t.kind == kind && t.from == from && t.args.Count == args.Count
+                && args.All(a => t.args.ContainsKey(a.Key) && Equals(t.args[a.Key], a.Value)))
+                return true;
+        return false;
     }
 
     static void Stop(iTween t)
