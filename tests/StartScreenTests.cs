@@ -71,7 +71,7 @@ public class StartScreenTests
     {
         GameRun.Fresh(() =>
         {
-            GameRun run = new GameRun().Do("wait 3\ntap soundOn_btn");
+            GameRun run = new GameRun(("unlockedStages", 1), ("cliffUnlocked", 1), ("tutorialDone", 1)).Do("wait 3\ntap soundOn_btn");
             Assert.True(MasterAudio.muted);
             Assert.True(GameRun.Object("soundOff_btn").activeSelf);
             Assert.False(GameRun.Object("soundOn_btn").activeSelf);
