@@ -1,12 +1,12 @@
 // The scene stand-in for the Map scene (see Scenes.cs). The map lies along x around y 0, seen by
 // the DragCamera (main) between its ends; the UI camera looks at y 100 with the UI buttons as its
-// children, the overlay camera at y 200 with the pop-ups. Stage buttons stay within y -2..2, so on
+// children, the overlay camera at y 200 with the pop-ups. Stage button boxes stay within y -2..2, so on
 // screen they never share a point with the UI buttons at the top and bottom edges.
 using UnityEngine;
 
 public static partial class Scenes
 {
-    static readonly Vector3[] StagePlaces = { new Vector3(-12.8f, 0), new Vector3(-7, 1.5f), new Vector3(-1.5f, -1.5f),
+    static readonly Vector3[] StagePlaces = { new Vector3(-11, -1), new Vector3(-7, 1.5f), new Vector3(-1.5f, -1.5f),
         new Vector3(4, 1), new Vector3(9.5f, -1), new Vector3(15, 1.5f), new Vector3(20.5f, -1.5f), new Vector3(26, 0.5f) };
 
     /// <summary>The dots of each path (pathID 0: stage 1 to 2), as many as Map times the camera pan by.</summary>
@@ -43,7 +43,8 @@ public static partial class Scenes
                 mapDot.pathID = p;
                 mapDot.dotNum = d;
             }
-        Button("firsttimerOverlay", -12.8f, 0).transform.position = new Vector3(-12.8f, 0, -1);
+        // Where Map puts it on phones, beside stage 1 at the map's left end.
+        Button("firsttimerOverlay", -12.8f, 0);
 
         // UI buttons: Map.setupPositions places them at the UI camera's screen edges.
         Transform ui = uiCamera.transform;

@@ -183,6 +183,12 @@ public class MapTests
             Assert.Contains("scene loaded: Game", run.Output);
             Assert.Equal(1, Map.selectedStageId);
         });
+        GameRun.Fresh(() =>
+        {
+            // on a phone Map moves the overlay to the map's left end, still in view
+            new GameRun(("unlockedStages", 1), ("cliffUnlocked", 1)) { Width = 1920, Height = 1080, Dpi = 400 }.Do("wait 3\ntap play_btn\nwait 2");
+            Assert.InRange(Camera.main.WorldToScreenPoint(GameRun.Object("firsttimerOverlay").transform.position).x, 0, 1920);
+        });
     }
 
     [Fact]
