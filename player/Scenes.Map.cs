@@ -1,7 +1,7 @@
 // The scene stand-in for the Map scene (see Scenes.cs). The map lies along x around y 0, seen by
 // the DragCamera (main) between its ends; the UI camera looks at y 100 with the UI buttons as its
-// children, the overlay camera at y 200 with the pop-ups. Stage button boxes stay within y -2..2, so on
-// screen they never share a point with the UI buttons at the top and bottom edges.
+// children, the overlay camera at y 200 with the pop-ups. Stage button boxes stay within y -2..2,
+// so on screen they never share a point with the UI buttons at the top and bottom edges.
 using UnityEngine;
 
 public static partial class Scenes
