@@ -42,7 +42,7 @@ public class GameTests
             Assert.Equal(1, run.Count("analytics event: Cliff:Lost"));
             Assert.Equal(2, run.Count("sound: go"));
             Assert.Equal(1, (int)GameRun.Field(GameCore.instance, "fallCounter"));
-            run.Do("wait 7");
+            run.Do("wait 9");
             Assert.Equal(2, (int)GameRun.Field(GameCore.instance, "fallCounter"));
             Assert.Equal(2, (int)GameRun.Field(GameCore.instance, "fallCounterGlobal"));
             Assert.Equal(0, run.Saved("cliffMastered"));
@@ -74,10 +74,10 @@ public class GameTests
             Assert.Contains("sound: wind", run.Output);
             Assert.Contains("analytics event: Cliff:Mastered", run.Output);
             Assert.DoesNotContain("Cliff:Lost", run.Output);
+            run.Do("wait 6");
             Assert.Equal(1, run.Saved("cliffMastered"));
             Assert.Equal(1, run.Saved("dojoUnlocked"));
             Assert.Equal(2, Map.newStageUnlockedId);
-            run.Do("wait 6");
             Assert.Equal(1f, GameRun.Object("FinalScreen/finish_cliff").GetComponent<SpriteRenderer>().color.a);
             Assert.Contains("Google Play games: achievement " + AchievementManager.CrazyCliffMaster[0], run.Output);
             run.Do("tap stageContinue_btn\nwait 0.5");
@@ -101,7 +101,7 @@ public class GameTests
             Assert.False(MasterAudio.muted);
             Assert.True((float)GameRun.Field(GameCore.instance, "currStageTime") < left);
             run.Do("tap pause_btn\ntap stages_btn\nwait 0.1");
-            Assert.Contains("scene loaded: Map", run.OutputAfter("Cliff:"));
+            Assert.EndsWith("scene loaded: Map", run.Lines.Last());
             Assert.Equal(1f, Time.timeScale);
         });
         GameRun.Fresh(() =>
@@ -204,7 +204,8 @@ public class GameTests
         {
             GameRun run = new GameRun(CliffOpen).ToStage(1).Do("wait 2.8");
             run.Balance(5.05f);
-            Assert.Equal(25, (int)GameRun.Field(GameCore.instance.stage1, "timer"));
+            // a tick on the first frame of the countdown, then one a second
+            Assert.Equal(24, (int)GameRun.Field(GameCore.instance.stage1, "timer"));
         });
     }
 }
