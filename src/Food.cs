@@ -118,7 +118,7 @@ public class Food : MonoBehaviour
 		
 		// it passed without getting/being kicked, achievement awarded
 		// don't award it if the monk is dead - triggers in 'food fight' slice
-		else if (transform.position.x > monkPos && !achievementEarned && !parent.isGameOver())
+		else if (transform.position.x < monkPos && !achievementEarned && !parent.isGameOver())
 		{
 			AchievementManager.instance.updateAchievement(AchievementManager.FoodFight,1f,true);
 			// This limits the award to one per item.

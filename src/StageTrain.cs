@@ -377,6 +377,7 @@ public class StageTrain : StageMaster
         else
         {
             MasterAudio.PlaySound("trainHorn");
+            hideSparks();
             trainSpeed = 25f;
             brakeForce = 12f;
             windForce = 9f;
