@@ -150,11 +150,12 @@ public class iTween : MonoBehaviour
         }
         if (!began)
         {
+            // onstart comes first, as in iTween, so what it sets is what a From tween ends at
+            Call("onstart", null);
+            if (destroyed) return;
             if (Repeats()) { Stop(this); return; }
             began = true;
             Begin();
-            Call("onstart", null);
-            if (destroyed) return;
         }
         elapsed += step;
         float f = duration <= 0 ? 1 : Mathf.Clamp01(elapsed / duration);

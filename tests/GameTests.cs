@@ -78,7 +78,8 @@ public class GameTests
             Assert.Equal(1, run.Saved("cliffMastered"));
             Assert.Equal(1, run.Saved("dojoUnlocked"));
             Assert.Equal(2, Map.newStageUnlockedId);
-            Assert.Equal(1f, GameRun.Object("FinalScreen/finish_cliff").GetComponent<SpriteRenderer>().color.a);
+            foreach (string shown in new[] { "FinalScreen/finish_cliff", "GameUI/label_unlocked", "GameUI/stageContinue_btn", "GameUI/twitter_btn" })
+                Assert.Equal(1f, GameRun.Object(shown).GetComponent<SpriteRenderer>().color.a);
             Assert.Contains("Google Play games: achievement " + AchievementManager.CrazyCliffMaster[0], run.Output);
             run.Do("tap stageContinue_btn\nwait 0.5");
             Assert.EndsWith("scene loaded: Map", run.OutputAfter("Cliff:Continue").Split('\n')[1]);
