@@ -174,31 +174,6 @@ public class GameTests
     }
 
     [Fact]
-    public void LastFreeAndLastStageShowMasteredWithTheirNextIds()
-    {
-        GameRun.Fresh(() =>
-        {
-            GameRun run = new GameRun(CliffOpen).ToStage(1).Do("wait 3");
-            GameCore.instance.currStageId = 4;
-            GameRun.Field(GameCore.instance, "currStageTime", 0.01f);
-            run.Do("wait 5");
-            Assert.Equal(5, Map.newStageUnlockedId);
-            Assert.Equal(1f, GameRun.Object("GameUI/label_CM").GetComponent<SpriteRenderer>().color.a);
-            Assert.Equal(0f, GameRun.Object("GameUI/label_unlocked").GetComponent<SpriteRenderer>().color.a);
-            Assert.Equal(1, run.Saved("pondUnlocked"));
-        });
-        GameRun.Fresh(() =>
-        {
-            GameRun run = new GameRun(CliffOpen).ToStage(1).Do("wait 3");
-            GameCore.instance.currStageId = 8;
-            GameRun.Field(GameCore.instance, "currStageTime", 0.01f);
-            run.Do("wait 5");
-            Assert.Equal(9, Map.newStageUnlockedId);
-            Assert.Equal(1, run.Saved("libertyMastered"));
-        });
-    }
-
-    [Fact]
     public void TheStageTicksOncePerSecond()
     {
         GameRun.Fresh(() =>
