@@ -1,7 +1,7 @@
 // Plain stand-ins for what the game can't have here: the Android share sheet (AndroidSocialGate),
-// the iOS plug-in (iOS only), the Tapjoy ad service, the ScreenWipe renderer effect (it reports a
-// cross-fade, waits its fade time, then turns the first camera off) and the EasySprite_Clip shader
-// values. They keep or report what they are given.
+// the iOS plug-in (iOS only), the Tapjoy ad service, the ScreenWipe renderer effect (it reports the
+// cross-fade and waits its fade time), the EasySprite_Clip shader values, and the community
+// ScreenPlacement extension. They keep or report what they are given.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -45,13 +45,11 @@ public class ScreenWipe
 {
     public static ScreenWipe use = new ScreenWipe();
 
-    /// <summary>The second camera's view fades in over the first one's, which is off at the end.</summary>
+    /// <summary>Nothing is drawn: it reports the cross-fade and takes its time.</summary>
     public IEnumerator CrossFadePro(Camera cam1, Camera cam2, float time)
     {
         Engine.Report("cross-fade " + cam1.name + " to " + cam2.name + " in " + time + " s");
-        cam2.gameObject.SetActive(true);
         yield return new WaitForSeconds(time);
-        cam1.gameObject.SetActive(false);
     }
 }
 
