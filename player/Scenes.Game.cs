@@ -31,10 +31,7 @@ public static partial class Scenes
         Volcano();
         Sumo();
         Pond();
-        Mountain();
-        Train();
         Liberty();
-        Remix();
     }
 
     // What each stage adds to the scene, in a file of its own.
@@ -42,8 +39,5 @@ public static partial class Scenes
     static partial void Volcano();
     static partial void Sumo();
     static partial void Pond();
-    static partial void Mountain();
-    static partial void Train();
     static partial void Liberty();
-    static partial void Remix();
 }

@@ -6,10 +6,6 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-    static partial void Mountain() { }
-
-    static partial void Train() { }
-
     static partial void Liberty()
     {
         Transform stage = Obj("StageLiberty", 0, 0, GameObject.Find("GameCore").transform).transform;
