@@ -30,6 +30,8 @@ public class Fish : MonoBehaviour {
 		
 		// helper
 		iTweenHelper = new GameObject();
+		// a child, so it goes with the fish
+		iTweenHelper.transform.parent = transform;
 		
 		// predefined 
 		float fishDelay = UnityEngine.Random.Range(1.4f, 2.1f);

@@ -57,6 +57,8 @@ public class Food : MonoBehaviour
 		parent = parentStage;
 
 		iTweenHelper = new GameObject();
+		// a child, so it goes with the item
+		iTweenHelper.transform.parent = transform;
 
 		float speed = Random.Range(1.8f, 2.5f);
 

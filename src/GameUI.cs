@@ -388,10 +388,7 @@ public class GameUI : MonoBehaviour {
 			timer3.text = string.Empty;
 			timer4.text = string.Empty + time;
 			
-			// This branch tests loop1Playing but sets loop3Playing, and the 10 to 19 branch has
-			// already set loop3Playing, so the fades here run when time goes straight from 20 or
-			// more to below 10, or when the prompt range reaches this low.
-			if(!loop1Playing) {
+			if(!loop3Playing) {
 				MasterAudio.FadeBusToVolume("loop2", 0.0f, 1.0f);
 				MasterAudio.FadeBusToVolume("loop3", 0.6f, 1.0f);
 				loop1Playing = false;
@@ -646,6 +643,9 @@ public class GameUI : MonoBehaviour {
 		
 		if(!hit)
 			resetButtons();
+		// a touch that begins on nothing presses no button
+		if(!hit && phase == TouchPhase.Began)
+			touchedButton = string.Empty;
 		
 		if(hit) {
 			if(phase == TouchPhase.Began) {
@@ -722,8 +722,9 @@ public class GameUI : MonoBehaviour {
 					}
 				}
 				break;
-			// The pause button also reaches this default branch, which calls resetButtons and puts
-			// the pause tint back to full white right after the first block dimmed it.
+			// The pause button is tinted by the first block alone.
+			case "pause_btn":
+				break;
 			default:
 				resetButtons();
 				break;

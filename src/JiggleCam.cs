@@ -36,8 +36,11 @@ public class JiggleCam : MonoBehaviour {
 	}
 	
 	public void jiggleCam(float amt, float duration) {
+		// A shake still running is stopped first, so the camera is captured at rest.
+		stopJiggleCam();
 		// Captured so the camera can be snapped back when the shake ends or is stopped early.
 		camStartPos = transform.position;
+		shakeDirection = 0;
 		jiggleAmt = amt;
 		StartCoroutine("jiggleCam2", duration);
 	}

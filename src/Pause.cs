@@ -112,6 +112,8 @@ public class Pause : MonoBehaviour
 			}
 		} else if(!hit){
 			resetButtons();
+			// a touch that begins on nothing presses no button
+			if(phase == TouchPhase.Began) touchedButton = string.Empty;
 		}
 	}
 	

@@ -37,7 +37,9 @@ public class RumbleCam : MonoBehaviour {
 	
 	public void rumble() {
 		// Starting at 0.5 makes the first bounce divide by 1.0 after the increment.
+		stopRumble();
 		shakeCount = 0.5f;
+		shakeDirection = 0;
 		camStartPos = transform.position;
 		jiggleAmt = 0.2f;
 		// The shake runs for 0.5 seconds here; rumbleSumo uses 0.25 seconds.
@@ -45,7 +47,9 @@ public class RumbleCam : MonoBehaviour {
 	}
 	
 	public void rumbleSumo() {
+		stopRumble();
 		shakeCount = 0.5f;
+		shakeDirection = 0;
 		camStartPos = transform.position;
 		jiggleAmt = 0.2f;
 		StartCoroutine("jiggleCam2", 0.25f);

@@ -217,9 +217,9 @@ public class StageRemix : StageMaster {
 				currStageId = 0;
 				// just to make sure it wont be the same stage twice in a row
 				shuffleArrayList(stageOrder);
-				// Reshuffles until the new first stage differs from the last one played; with only
-				// one mastered stage this never ends.
-				while (prevId == (int)stageOrder[0]) {
+				// Reshuffles until the new first stage differs from the last one played; a single
+				// mastered stage follows itself.
+				while (stageOrder.Count > 1 && prevId == (int)stageOrder[0]) {
 					shuffleArrayList(stageOrder);
 				}
 			}

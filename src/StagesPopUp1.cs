@@ -86,6 +86,8 @@ public class StagesPopUp1 : MonoBehaviour {
         // touched nothing
         else if (!hit) {
             resetButtons();
+            // a touch that begins on nothing presses no button
+            if (phase == TouchPhase.Began) touchedButton = string.Empty;
         }
     }
 

@@ -102,6 +102,8 @@ public class StagesPopUp3 : MonoBehaviour {
         // touched nothing
         else if (!hit) {
             resetButtons();
+            // a touch that begins on nothing presses no button
+            if (phase == TouchPhase.Began) touchedButton = string.Empty;
         }
     }
 

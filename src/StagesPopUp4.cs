@@ -88,6 +88,8 @@ public class StagesPopUp4 : MonoBehaviour {
         // touched nothing
         else if (!hit) {
             resetButtons();
+            // a touch that begins on nothing presses no button
+            if (phase == TouchPhase.Began) touchedButton = string.Empty;
         }
     }
 

@@ -430,6 +430,8 @@ public class StartScreen : MonoBehaviour
 			}
 		}else if(!(bool)c){
 			resetButtons();
+			// a touch that begins on nothing presses no button
+			if(phase == TouchPhase.Began) touchedButton = "";
 		}
 	}
 

@@ -230,6 +230,28 @@ public class DojoToPondTests
     }
 
     [Fact]
+    public void AShakeStartedDuringAnotherEndsWithTheCameraAtRest()
+    {
+        // A quake jiggle over a running one, a stomp rumble and then a fall rumble over it (before the "go").
+        GameRun.Fresh(() =>
+        {
+            GameRun run = new GameRun(("unlockedStages", 1), ("tutorialDone", 1), ("volcanoUnlocked", 1)).ToStage(3);
+            Transform camera = GameCore.instance.stageVolcanoCamera.transform;
+            float rest = camera.position.y;
+            camera.GetComponent<JiggleCam>().jiggleCam(.1f, .5f);
+            Engine.Frame();
+            camera.GetComponent<JiggleCam>().jiggleCam(.1f, .5f);
+            run.Do("wait 0.6");
+            Assert.Equal(rest, camera.position.y);
+            camera.GetComponent<RumbleCam>().rumbleSumo();
+            Engine.Frame();
+            camera.GetComponent<RumbleCam>().rumble();
+            run.Do("wait 0.6");
+            Assert.Equal(rest, camera.position.y);
+        });
+    }
+
+    [Fact]
     public void QuakeStompAndStemPushTheMonk()
     {
         // A quake's force (7 to 12, in whole tenths: 0 or 1 a frame) pushes left in its first

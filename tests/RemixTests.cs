@@ -1,6 +1,7 @@
 // Job 36: the remix (stage 0), the endless mode run by StageRemix through GameCore.
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -97,6 +98,21 @@ public class RemixTests
             Assert.Equal(25, turns.Count);
             for (int i = 0; i + 3 <= order.Count; i += 3) Assert.Equal(3, order.Skip(i).Take(3).Distinct().Count());
             for (int i = 1; i < order.Count; i++) Assert.NotSame(order[i - 1], order[i]);
+            run.NoErrors();
+        });
+    }
+
+    [Fact]
+    public void ASingleMasteredStageFollowsItself()
+    {
+        GameRun.Fresh(() =>
+        {
+            GameRun run = new GameRun(("unlockedStages", 1), ("tutorialDone", 1), ("volcanoUnlocked", 1), ("volcanoMastered", 1)).ToStage(0).Do("wait 3");
+            GameRun.Field(GameCore.instance, "gameStarted", false);
+            Assert.True(Task.Run(() => { for (int tick = 1; tick <= 8; tick++) Remix().timerUpdate(); }).Wait(5000));
+            run.Do("wait 0.6");
+            Assert.Contains("cross-fade StageVolcanoCamera to StageVolcanoCamera", run.Output);
+            Assert.IsType<StageVolcano>(Current());
             run.NoErrors();
         });
     }

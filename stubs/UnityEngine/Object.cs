@@ -299,7 +299,7 @@ namespace UnityEngine
 
         public Vector3 localScale = new Vector3(1, 1, 1);
 
-        public Transform parent { get { return parentTransform; } }
+        public Transform parent { get { return parentTransform; } set { SetParent(value); } }
 
         public void SetParent(Transform value)
         {
