@@ -36,8 +36,8 @@ public class RumbleCam : MonoBehaviour {
 	}
 	
 	public void rumble() {
-		// Starting at 0.5 makes the first bounce divide by 1.0 after the increment.
 		stopRumble();
+		// Starting at 0.5 makes the first bounce divide by 1.0 after the increment.
 		shakeCount = 0.5f;
 		shakeDirection = 0;
 		camStartPos = transform.position;
