@@ -163,7 +163,7 @@ public class GameUI : MonoBehaviour {
 		// Fonts scale against a 320-pixel reference height; on a 640-pixel screen the ratio is 2
 		// and timer4 gets size 160.
 		float height = 320;
-		float ratio = (float) Screen.height / height;
+		float ratio = Screen.height / height;
 		
 		timer1.fontSize = (int) (35 * ratio);
 		timer2.fontSize = (int) (50 * ratio);
@@ -191,8 +191,8 @@ public class GameUI : MonoBehaviour {
 		iTween.FadeTo(fader, iTween.Hash("alpha", 0.0f, "easeType", "linear", "time", 0.5f));
 		
 		// Both networks share one success and one failure handler.
-		IOSSocialManager.instance.addEventListener("facebook_post_success", new EventHandlerFunction(OnPostSuccses));
-		IOSSocialManager.instance.addEventListener("twitter_post_success", new EventHandlerFunction(OnPostSuccses));
+		IOSSocialManager.instance.addEventListener("facebook_post_success", new EventHandlerFunction(OnPostSuccess));
+		IOSSocialManager.instance.addEventListener("twitter_post_success", new EventHandlerFunction(OnPostSuccess));
 		IOSSocialManager.instance.addEventListener("facebook_post_failed", new EventHandlerFunction(OnPostFailed));
 		IOSSocialManager.instance.addEventListener("twitter_post_failed", new EventHandlerFunction(OnPostFailed));
 	}
@@ -206,7 +206,7 @@ public class GameUI : MonoBehaviour {
 	
 	private void OnPostFailed() {}
 
-    private void OnPostSuccses() {}
+    private void OnPostSuccess() {}
 	
 	
 	/// <summary>

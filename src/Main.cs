@@ -31,7 +31,7 @@ public static class GlobalData
     public static string SHARE_TEXT_FB_ANDROID = "Balance your way to glory! Can you become the next Shaolin master?!";
 
     public static float screenSizeInch;
-    public static bool deviceIsTabelt;
+    public static bool deviceIsTablet;
     public static bool deviceIsPhone;
     public static bool platformIsIOS;
     public static bool platformIsAndroid;
@@ -62,7 +62,7 @@ public static class GlobalData
         // Diagonal in pixels over dots per inch. Example: 1920x1080 at 400 dpi is about 2203 / 400
         // = 5.5 inches, so a phone. Where Screen.dpi reports 0, the result is infinity, or NaN on
         // a 0x0 screen.
-        screenSizeInch = Mathf.Sqrt((float)(Screen.width * Screen.width + Screen.height * Screen.height))/Screen.dpi;
+        screenSizeInch = Mathf.Sqrt(Screen.width * Screen.width + Screen.height * Screen.height)/Screen.dpi;
         Application.targetFrameRate = 30;
 
         if (Application.platform == RuntimePlatform.IPhonePlayer)
@@ -80,10 +80,10 @@ public static class GlobalData
         if (!platformIsIOS) {
             // A diagonal of exactly 6 inches already counts as a tablet.
             if (screenSizeInch >= 6f) {
-                deviceIsTabelt = true;
+                deviceIsTablet = true;
                 deviceIsPhone = false;
             } else {
-                deviceIsTabelt = false;
+                deviceIsTablet = false;
                 deviceIsPhone = true;
 
             }

@@ -179,8 +179,7 @@ public class Map : MonoBehaviour
 		}
 		else
 		{
-			Camera cam = uiCamera.gameObject.GetComponent<Camera>();
-			cam.gameObject.SetActive(false);
+			uiCamera.gameObject.SetActive(false);
 			
 			if(GlobalData.deviceIsPhone)
 			{
@@ -365,7 +364,7 @@ public class Map : MonoBehaviour
 		button1.showIconMastered();
 		
 		StartCoroutine(showIconMasteredFullVersionUnlocked(button1, 2));
-		StartCoroutine(showDotAnination(delay));
+		StartCoroutine(showDotAnimation(delay));
 		
 		// The camera pan takes numDots times MapDot.animationDelay seconds. With 5 dots and a
 		// delay of 0.5 that is 2.5 seconds, starting after the 3 second delay.
@@ -404,7 +403,7 @@ public class Map : MonoBehaviour
 			{
 				float delay = 6;
 		
-				StartCoroutine(showDotAnination(delay));
+				StartCoroutine(showDotAnimation(delay));
 		
 				StartCoroutine(moveToNewStage(button2, numDots * MapDot.animationDelay, delay));
 				
@@ -494,7 +493,7 @@ public class Map : MonoBehaviour
 		button.showUnlocked(true);
 	}
 	
-	IEnumerator showDotAnination(float delay)
+	IEnumerator showDotAnimation(float delay)
 	{
 		yield return new WaitForSeconds(delay);
 		
@@ -579,9 +578,6 @@ public class Map : MonoBehaviour
 	
 	private void setupPositions()
 	{
-		// p is never read.
-		Vector2 p = new Vector2((float)Screen.width / 489, (float)Screen.height / 367);
-		
 		backButton.transform.ScreenPlacement(ScreenPosition.UpperLeft, uiCamera);
 		addOffset(backButton, 0.8f, -0.8f);
 		
@@ -646,22 +642,22 @@ public class Map : MonoBehaviour
 			return;
 		}
 		
-		Vector3 p = Camera.main.ScreenToWorldPoint(pos);
-		Vector2 p2 = new Vector2(p.x, p.y);
-		Collider2D c = Physics2D.OverlapPoint(p2);
+		Vector3 worldPos = Camera.main.ScreenToWorldPoint(pos);
+		Vector2 touchPos = new Vector2(worldPos.x, worldPos.y);
+		Collider2D hit = Physics2D.OverlapPoint(touchPos);
 		
-		if(c)
+		if(hit)
 		{
 			if(phase == TouchPhase.Began)
 			{
-				touchedButton = c.transform.gameObject.name;
+				touchedButton = hit.transform.gameObject.name;
 			}
 			
 			if(phase == TouchPhase.Ended)
 			{
 				// A release over a different collider than the press cancels the press, so a tap
 				// only counts when both land on the same object.
-				if(touchedButton != c.transform.gameObject.name)
+				if(touchedButton != hit.transform.gameObject.name)
 				{
 					resetButtons();
 				}
@@ -669,12 +665,12 @@ public class Map : MonoBehaviour
 			
 			// The first-time player check comes after touchedButton is recorded, so a press that
 			// started elsewhere still sets that state.
-			if(isFirstTimer && c.transform.gameObject.name != "firsttimerOverlay")
+			if(isFirstTimer && hit.transform.gameObject.name != "firsttimerOverlay")
 			{
 				return;
 			}
 			
-			switch(c.transform.gameObject.name)
+			switch(hit.transform.gameObject.name)
 			{
 			case "stageButton1":
 			case "firsttimerOverlay":
@@ -686,7 +682,7 @@ public class Map : MonoBehaviour
 				{
 					stageButton1.resetButton();
 					
-					if(touchedButton == c.transform.gameObject.name)
+					if(touchedButton == hit.transform.gameObject.name)
 					{
 						stageSelected(1, stageButton1.stageUnlocked());
 						if(stageButton1.stageUnlocked())
@@ -706,7 +702,7 @@ public class Map : MonoBehaviour
 				{
 					stageButton2.resetButton();
 					
-					if(touchedButton == c.transform.gameObject.name)
+					if(touchedButton == hit.transform.gameObject.name)
 					{
 						stageSelected(2, stageButton2.stageUnlocked());
 						if(stageButton2.stageUnlocked())
@@ -726,7 +722,7 @@ public class Map : MonoBehaviour
 				{
 					stageButton3.resetButton();
 					
-					if(touchedButton == c.transform.gameObject.name)
+					if(touchedButton == hit.transform.gameObject.name)
 					{
 						stageSelected(3, stageButton3.stageUnlocked());
 						if(stageButton3.stageUnlocked())
@@ -746,7 +742,7 @@ public class Map : MonoBehaviour
 				{
 					stageButton4.resetButton();
 					
-					if(touchedButton == c.transform.gameObject.name)
+					if(touchedButton == hit.transform.gameObject.name)
 					{
 						stageSelected(4, stageButton4.stageUnlocked());
 						if(stageButton4.stageUnlocked())
@@ -766,7 +762,7 @@ public class Map : MonoBehaviour
 				{
 					stageButton5.resetButton();
 					
-					if(touchedButton == c.transform.gameObject.name)
+					if(touchedButton == hit.transform.gameObject.name)
 					{
 						stageSelected(5, stageButton5.stageUnlocked());
 						if(stageButton5.stageUnlocked())
@@ -786,7 +782,7 @@ public class Map : MonoBehaviour
 				{
 					stageButton6.resetButton();
 					
-					if(touchedButton == c.transform.gameObject.name)
+					if(touchedButton == hit.transform.gameObject.name)
 					{
 						stageSelected(6, stageButton6.stageUnlocked());
 						if(stageButton6.stageUnlocked())
@@ -806,7 +802,7 @@ public class Map : MonoBehaviour
 				{
 					stageButton7.resetButton();
 					
-					if(touchedButton == c.transform.gameObject.name)
+					if(touchedButton == hit.transform.gameObject.name)
 					{
 						stageSelected(7, stageButton7.stageUnlocked());
 						if(stageButton7.stageUnlocked())
@@ -826,7 +822,7 @@ public class Map : MonoBehaviour
 				{
 					stageButton8.resetButton();
 					
-					if(touchedButton == c.transform.gameObject.name)
+					if(touchedButton == hit.transform.gameObject.name)
 					{
 						stageSelected(8, stageButton8.stageUnlocked());
 						if(stageButton8.stageUnlocked())
@@ -843,16 +839,16 @@ public class Map : MonoBehaviour
 		}
 		else
 		{
-			if(!c) resetButtons();
+			if(!hit) resetButtons();
 		}
 		
 		// UI buttons are hit-tested a second time with the UI camera, because they are not in the
 		// main camera's world space.
-		Vector3 p3 = uiCamera.ScreenToWorldPoint(pos);
-		Vector2 p4 = new Vector2(p3.x, p3.y);
-		Collider2D c2 = Physics2D.OverlapPoint(p4);
+		Vector3 uiWorldPos = uiCamera.ScreenToWorldPoint(pos);
+		Vector2 uiTouchPos = new Vector2(uiWorldPos.x, uiWorldPos.y);
+		Collider2D uiHit = Physics2D.OverlapPoint(uiTouchPos);
 		
-		if(c2) // UI Button touched
+		if(uiHit) // UI Button touched
 		{
 			if(isFirstTimer)
 			{
@@ -861,29 +857,29 @@ public class Map : MonoBehaviour
 			
 			if(phase == TouchPhase.Began)
 			{
-				touchedButton = c2.transform.gameObject.name;
+				touchedButton = uiHit.transform.gameObject.name;
 			}
 			
 			if(phase == TouchPhase.Ended)
 			{
-				if(touchedButton != c2.transform.gameObject.name)
+				if(touchedButton != uiHit.transform.gameObject.name)
 				{
 					resetButtonsUI();
 				}
 			}
 			
-			switch(c2.transform.gameObject.name)
+			switch(uiHit.transform.gameObject.name)
 			{
 			case "share_facebook_btn":
 				if(phase == TouchPhase.Began)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
 				}
 				else if(phase == TouchPhase.Ended)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
 					
-					if(touchedButton == c2.transform.gameObject.name)
+					if(touchedButton == uiHit.transform.gameObject.name)
 					{
 						shareFacebook();
 						GA.API.Design.NewEvent("Stages:RemixFB");
@@ -893,13 +889,13 @@ public class Map : MonoBehaviour
 			case "share_twitter_btn":
 				if(phase == TouchPhase.Began)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
 				}
 				else if(phase == TouchPhase.Ended)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
 					
-					if(touchedButton == c2.transform.gameObject.name)
+					if(touchedButton == uiHit.transform.gameObject.name)
 					{
 						shareTwitter();
 						GA.API.Design.NewEvent("Stages:RemixTwitter");
@@ -910,13 +906,13 @@ public class Map : MonoBehaviour
 			case "ui_button_unlock_android":
 				if(phase == TouchPhase.Began)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
 				}
 				else if(phase == TouchPhase.Ended)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
 					
-					if(touchedButton == c2.transform.gameObject.name)
+					if(touchedButton == uiHit.transform.gameObject.name)
 					{
 						purchaseFullVersion();
 						GA.API.Design.NewEvent("Stages:UnlockAllStages");
@@ -926,13 +922,13 @@ public class Map : MonoBehaviour
 			case "ui_button_purchase":
 				if(phase == TouchPhase.Began)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
 				}
 				else if(phase == TouchPhase.Ended)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
 					
-					if(touchedButton == c2.transform.gameObject.name)
+					if(touchedButton == uiHit.transform.gameObject.name)
 					{
 						purchaseFullVersion();
 						GA.API.Design.NewEvent("Stages:UnlockAllStages");
@@ -942,13 +938,13 @@ public class Map : MonoBehaviour
 			case "ui_button_restore":
 				if(phase == TouchPhase.Began)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
 				}
 				else if(phase == TouchPhase.Ended)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
 					
-					if(touchedButton == c2.transform.gameObject.name)
+					if(touchedButton == uiHit.transform.gameObject.name)
 					{
 						restorePurchase();
 					}
@@ -957,13 +953,13 @@ public class Map : MonoBehaviour
 			case "ui_button_back":
 				if(phase == TouchPhase.Began)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
 				}
 				else if(phase == TouchPhase.Ended)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
 					
-					if(touchedButton == c2.transform.gameObject.name)
+					if(touchedButton == uiHit.transform.gameObject.name)
 					{
 						backToStartScreen();
 					}
@@ -972,13 +968,13 @@ public class Map : MonoBehaviour
 			case "ui_button_achievements":
 				if(phase == TouchPhase.Began)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
 				}
 				else if(phase == TouchPhase.Ended)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
 					
-					if(touchedButton == c2.transform.gameObject.name)
+					if(touchedButton == uiHit.transform.gameObject.name)
 					{
 						if(GlobalData.isAmazonStore)
 						{
@@ -1001,13 +997,13 @@ public class Map : MonoBehaviour
 			case "ui_button_leaderboard":
 				if(phase == TouchPhase.Began)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7f, 0.7f, 0.7f, 1);
 				}
 				else if(phase == TouchPhase.Ended)
 				{
-					c2.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
+					uiHit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1);
 					
-					if(touchedButton == c2.transform.gameObject.name)
+					if(touchedButton == uiHit.transform.gameObject.name)
 					{
 						if(GlobalData.isAmazonStore)
 						{
@@ -1038,7 +1034,7 @@ public class Map : MonoBehaviour
 				{
 					remixButton.resetButton();
 					
-					if(touchedButton == c2.transform.gameObject.name)
+					if(touchedButton == uiHit.transform.gameObject.name)
 					{
 						stageSelected(0, remixButton.isUnlocked);
 						if(remixButton.isUnlocked)
@@ -1055,7 +1051,7 @@ public class Map : MonoBehaviour
 		}
 		else
 		{
-			if(!c2) resetButtonsUI();
+			if(!uiHit) resetButtonsUI();
 		}
 	}
 

@@ -98,8 +98,8 @@ public class StageLiberty : StageMaster{
 	private ArrayList foodArray;
 
 	// Start/end positions for helicopter animation
-	private Vector3 heliStartPost;
-	private Vector3 heliEndPost;
+	private Vector3 heliStartPos;
+	private Vector3 heliEndPos;
 
 	// How long monk has not been hit with food (photogs will shoot monk if he hasn't been hit for awhile)
 	private int shootRowCounter;
@@ -150,12 +150,12 @@ public class StageLiberty : StageMaster{
 		monkStartPos = new Vector3(-0.394F, 0.79F, 0);
 
 		// Determine start/end points for helicopter animation
-		heliStartPost = new Vector3(-13, helicopter.transform.position.y, helicopter.transform.position.z);
-		heliEndPost = helicopter.transform.position;
+		heliStartPos = new Vector3(-13, helicopter.transform.position.y, helicopter.transform.position.z);
+		heliEndPos = helicopter.transform.position;
 
 		// Set defaults for flash and helicopter
 		resetFlash();
-		helicopter.transform.position = heliStartPost;
+		helicopter.transform.position = heliStartPos;
 
 		// Set photographers to idle animation
 		photographer1.showIdle();
@@ -222,7 +222,7 @@ public class StageLiberty : StageMaster{
 		removeAllFood();
 		
 		// Move helicopter back to spawn in position
-		helicopter.transform.position = heliStartPost;
+		helicopter.transform.position = heliStartPos;
 	}
 	
 	public override void stopGame(){
@@ -307,7 +307,7 @@ public class StageLiberty : StageMaster{
 		
 		// Reposition flash and helicpoter
 		resetFlash();
-		helicopter.transform.position = heliStartPost;
+		helicopter.transform.position = heliStartPos;
 		photographer1.showIdle();
 		photographer2.showIdle();
 		photographer3.showIdle();
@@ -325,7 +325,7 @@ public class StageLiberty : StageMaster{
 			monk.transform.rotation = Quaternion.Euler(0,0,360);
 			helicopter.transform.rotation = Quaternion.Euler(0,0,0);
 			iTween.Stop(helicopter);
-			helicopter.transform.position = heliStartPost;
+			helicopter.transform.position = heliStartPos;
 		}
 	}
 	
@@ -569,7 +569,7 @@ public class StageLiberty : StageMaster{
 		iTween.RotateTo(helicopter, iTween.Hash("z", -8, "easetype", iTween.EaseType.easeOutQuad, "time", 0.1f));
 		
 		// Animate in
-		iTween.MoveTo(helicopter, iTween.Hash("x", heliEndPost.x, "easetype", iTween.EaseType.easeOutQuad, "time", 1, "onComplete", "startHeliWind", "onCompleteTarget", this.gameObject));
+		iTween.MoveTo(helicopter, iTween.Hash("x", heliEndPos.x, "easetype", iTween.EaseType.easeOutQuad, "time", 1, "onComplete", "startHeliWind", "onCompleteTarget", this.gameObject));
 		iTween.RotateTo(helicopter, iTween.Hash("z", 0, "easetype", iTween.EaseType.easeOutBack, "time", 0.5f, "delay", 0.75f));
 	}
 	
@@ -605,7 +605,7 @@ public class StageLiberty : StageMaster{
 		
 		// Animate away
 		iTween.RotateTo(helicopter, iTween.Hash("z", 8, "easetype", iTween.EaseType.easeInQuad, "time", 0.1f));
-		iTween.MoveTo(helicopter, iTween.Hash("x", heliStartPost.x, "easetype", iTween.EaseType.easeInQuad, "time", 1, "onComplete", "stopHeliSound", "onCompleteTarget", this.gameObject));
+		iTween.MoveTo(helicopter, iTween.Hash("x", heliStartPos.x, "easetype", iTween.EaseType.easeInQuad, "time", 1, "onComplete", "stopHeliSound", "onCompleteTarget", this.gameObject));
 		heliCounter = Random.Range(3, 6);
 	}
 	

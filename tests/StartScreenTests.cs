@@ -16,7 +16,7 @@ public class StartScreenTests
             Assert.Equal(1, run.Saved("cliffUnlocked"));
             Assert.Equal(0, run.Saved("dojoUnlocked"));
             Assert.Equal(0, run.Saved("tutorialDone"));
-            Assert.True(GlobalData.deviceIsTabelt);
+            Assert.True(GlobalData.deviceIsTablet);
             Assert.Contains("analytics keys: PLAY_GAME_KEY_PLACEHOLDER", run.Output);
             Assert.Contains("sound: game1", run.Output);
             Assert.Contains("scene loaded: Map", run.Output);
