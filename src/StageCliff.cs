@@ -149,16 +149,16 @@ public class StageCliff : StageMaster {
 			monk.transform.rotation = Quaternion.Euler(0, 0, StageRemix.monkRemixRotation);
 		}
 		else { // setup random rotation if not remix stage
-			float left;
+			float startAngle;
 			if(Random.Range(0,2) == 0) {
-				left = 0.3f;
+				startAngle = 0.3f;
 			}
 			else {
-				left = -0.3f;
+				startAngle = -0.3f;
 			}
 			// A tilt of ±0.3 degrees gives the balance a starting lean so it does not sit
 			// perfectly upright.
-			monk.transform.rotation = Quaternion.Euler(0, 0, 360 + left);
+			monk.transform.rotation = Quaternion.Euler(0, 0, 360 + startAngle);
 		}
 		gameStarted = true;
 		gamePaused = false;
@@ -320,7 +320,7 @@ public class StageCliff : StageMaster {
 		Vector3 endingPos = new Vector3(Camera.main.ScreenToWorldPoint(new Vector3(-50, 0, 0)).x, -0.15f, 0);
 		
 		GameObject holder = (GameObject)Instantiate(birdPrefab, startingPos, Quaternion.Euler(new Vector3(0, 0, 0)));
-		Bird newBird = (Bird)holder.GetComponent<Bird>();
+		Bird newBird = holder.GetComponent<Bird>();
 		newBird.init(startingPos, endingPos, monkJumpHolder.transform.position.x, this);
 		birds.Add(newBird);
 	}
@@ -365,7 +365,6 @@ public class StageCliff : StageMaster {
 
 	private void addWind() {
 		MasterAudio.PlaySound("wind", 1f);
-		windPower = 0;
 		windPower = Random.Range(0,2);
 		if(windPower == 1) {
 			// Each gust is a fixed ±24; the matching set of four wind sprites is shown for its
@@ -549,17 +548,17 @@ public class StageCliff : StageMaster {
 		iTween.Stop(monkJumpHolder);
 		
 		// Make sure the monk looks like he's falling forward
-		int rand = 190;
+		int fallRotation = 190;
 		// Rotates past 180 on the side he is leaning so the fall continues the same way.
 		if(monk.transform.eulerAngles.z > 180) {
-			rand = 190;
+			fallRotation = 190;
 		}
 		else {
-			rand = 170;
+			fallRotation = 170;
 		}
 		
 		iTween.MoveTo(monkJumpHolder, iTween.Hash("y", -((Screen.height + (300))/100), "easeType", "easeInQuad", "time", 0.5));
-		iTween.RotateTo(monk, iTween.Hash("z", rand, "easeType", "easeInQuad", "time", 0.5));
+		iTween.RotateTo(monk, iTween.Hash("z", fallRotation, "easeType", "easeInQuad", "time", 0.5));
 		// A tween with no target is used as a 0.75 second delay before the rumble and game over
 		// sound.
 		iTween.MoveTo(gameObject, iTween.Hash( "easeType", "linear", "delay", 0.75, "onStart", "rumbleAnimationPlaying", "onCompleteTarget", gameObject));

@@ -393,9 +393,9 @@ public class StageDojo : StageMaster {
         iTween.Stop(monkJumpHolder);
         // Falls to the left land rotated to 190, to the right to 170, so he ends roughly upside
         // down on the side he tipped.
-        int rotSubtract = monk.transform.eulerAngles.z > 180 ? 190 : 170;
+        int fallRotation = monk.transform.eulerAngles.z > 180 ? 190 : 170;
         iTween.MoveTo(monkJumpHolder, iTween.Hash("y", -((Screen.height + 300) / 100), "easeType", "easeInQuad", "time", 0.5));
-        iTween.RotateTo(monk, iTween.Hash("z", rotSubtract, "easeType", "easeInQuad", "time", 0.5));
+        iTween.RotateTo(monk, iTween.Hash("z", fallRotation, "easeType", "easeInQuad", "time", 0.5));
 
         // Empty MoveTo used only as a 0.75 s delay before rumbleAnimationPlaying runs.
         iTween.MoveTo(gameObject, iTween.Hash("easeType", "linear", "delay", 0.75, "onStart", "rumbleAnimationPlaying", "onCompleteTarget", this.gameObject));

@@ -1,15 +1,14 @@
+using UnityEngine;
+using System.Collections;
+
 public class StageMountain : StageMaster
 {
-    private UnityEngine.GameObject monk;
-    private UnityEngine.GameObject monkJumpHolder;
+    private GameObject monk;
+    private GameObject monkJumpHolder;
 
-    private UnityEngine.GameObject birdPrefab;
+    private GameObject birdPrefab;
 
-    private UnityEngine.GameObject stormOverlay;
-
-    public StageMountain()
-    {
-    }
+    private GameObject stormOverlay;
 
     private float monkRotation;
     private bool gameOver;
@@ -24,10 +23,10 @@ public class StageMountain : StageMaster
     private float powerMax = 100f;
     private float power;
     private bool isJumping;
-    private UnityEngine.Touch touchBegan;
-    private UnityEngine.Touch touchMoved;
-    private UnityEngine.Animator monkAnimator;
-    private UnityEngine.Vector3 monkStartPos;
+    private Touch touchBegan;
+    private Touch touchMoved;
+    private Animator monkAnimator;
+    private Vector3 monkStartPos;
 
     private int timer;
     private int stageTimeTotal = 30;
@@ -36,40 +35,40 @@ public class StageMountain : StageMaster
     private float windForce;
     private int windCounter;
 
-    private System.Collections.ArrayList birds;
+    private ArrayList birds;
 
     private int currWindDirId;
 
-    private UnityEngine.ParticleSystem snowParticleSystemNormal;
-    private UnityEngine.ParticleSystem snowParticleSystemLeft;
-    private UnityEngine.ParticleSystem snowParticleSystemRight;
+    private ParticleSystem snowParticleSystemNormal;
+    private ParticleSystem snowParticleSystemLeft;
+    private ParticleSystem snowParticleSystemRight;
 
     private int stormCounter;
 
-    private UnityEngine.SpriteRenderer stormOverlayRenderer;
-    private UnityEngine.Color invisible;
-    private UnityEngine.Color visible;
+    private SpriteRenderer stormOverlayRenderer;
+    private Color invisible;
+    private Color visible;
 
     void Start()
     {
-        monk = UnityEngine.GameObject.Find(name + "/monkJumpHolder/monk");
-        monkJumpHolder = UnityEngine.GameObject.Find(name + "/monkJumpHolder");
-        monkAnimator = UnityEngine.GameObject.Find(name + "/monkJumpHolder/monk/monkAnimation").GetComponent<UnityEngine.Animator>();
-        stormOverlay = UnityEngine.GameObject.Find(name + "/mountain_storm_overlay");
+        monk = GameObject.Find(name + "/monkJumpHolder/monk");
+        monkJumpHolder = GameObject.Find(name + "/monkJumpHolder");
+        monkAnimator = GameObject.Find(name + "/monkJumpHolder/monk/monkAnimation").GetComponent<Animator>();
+        stormOverlay = GameObject.Find(name + "/mountain_storm_overlay");
 
-        snowParticleSystemNormal = UnityEngine.GameObject.Find(name + "/snowParticleSystemNormal").GetComponent<UnityEngine.ParticleSystem>();
-        snowParticleSystemLeft = UnityEngine.GameObject.Find(name + "/snowParticleSystemLeft").GetComponent<UnityEngine.ParticleSystem>();
-        snowParticleSystemRight = UnityEngine.GameObject.Find(name + "/snowParticleSystemRight").GetComponent<UnityEngine.ParticleSystem>();
+        snowParticleSystemNormal = GameObject.Find(name + "/snowParticleSystemNormal").GetComponent<ParticleSystem>();
+        snowParticleSystemLeft = GameObject.Find(name + "/snowParticleSystemLeft").GetComponent<ParticleSystem>();
+        snowParticleSystemRight = GameObject.Find(name + "/snowParticleSystemRight").GetComponent<ParticleSystem>();
 
-        invisible = new UnityEngine.Color(1f,1f,1f,0f);
-        visible = new UnityEngine.Color(1f,1f,1f,1f);
-        stormOverlayRenderer = stormOverlay.GetComponent<UnityEngine.SpriteRenderer>();
+        invisible = new Color(1f,1f,1f,0f);
+        visible = new Color(1f,1f,1f,1f);
+        stormOverlayRenderer = stormOverlay.GetComponent<SpriteRenderer>();
 
-        birds = new System.Collections.ArrayList();
+        birds = new ArrayList();
 
-        birdPrefab = (UnityEngine.GameObject) (UnityEngine.Resources.Load("bird"));
+        birdPrefab = (GameObject) (Resources.Load("bird"));
 
-        monkStartPos = new UnityEngine.Vector3(-0.384f, -0.255f, 0);
+        monkStartPos = new Vector3(-0.384f, -0.255f, 0);
 
         stormOverlayRenderer.color = invisible;
 
@@ -110,17 +109,17 @@ public class StageMountain : StageMaster
 
         if (GameCore.instance.currStageId == 0)
         {
-            monk.transform.rotation = UnityEngine.Quaternion.Euler(0,0,StageRemix.monkRemixRotation);
+            monk.transform.rotation = Quaternion.Euler(0,0,StageRemix.monkRemixRotation);
         } else {
-            float ra = 0;
+            float startAngle = 0;
             // Starts 0.3 degrees off upright to a random side, so the outward return force has a
             // lean to work on from the first frame.
-            if (UnityEngine.Random.Range(0, 2) == 0)
-                ra = 0.3f;
+            if (Random.Range(0, 2) == 0)
+                startAngle = 0.3f;
             else
-                ra = -0.3f;
+                startAngle = -0.3f;
 
-            monk.transform.rotation = UnityEngine.Quaternion.Euler(0,0,360+ra);
+            monk.transform.rotation = Quaternion.Euler(0,0,360+startAngle);
         }
 
         gameStarted = true;
@@ -206,16 +205,16 @@ public class StageMountain : StageMaster
 
         removeAllBirds();
         // removeAllBirds already empties the list. The fresh list drops any leftover references.
-        birds = new System.Collections.ArrayList();
+        birds = new ArrayList();
 
         monkAnimator.SetInteger("Direction", 0);
         monkJumpHolder.transform.position = monkStartPos;
 
         if (GameCore.instance.currStageId == 0)
         {
-            monk.transform.rotation = UnityEngine.Quaternion.Euler(0,0,StageRemix.monkRemixRotation);
+            monk.transform.rotation = Quaternion.Euler(0,0,StageRemix.monkRemixRotation);
         } else {
-            monk.transform.rotation = UnityEngine.Quaternion.Euler(0,0,360);
+            monk.transform.rotation = Quaternion.Euler(0,0,360);
         }
 
 
@@ -266,7 +265,7 @@ public class StageMountain : StageMaster
                 // The next storm comes 8 to 11 ticks later, because Random.Range with int bounds
                 // excludes the upper bound. If timer is 1 or less, the counter is not refilled and
                 // keeps going negative.
-                stormCounter = 8+UnityEngine.Random.Range(0, 4);
+                stormCounter = 8+Random.Range(0, 4);
                 storm();
             }
         }
@@ -283,12 +282,12 @@ public class StageMountain : StageMaster
 
         // The bird spawns 50 pixels past the right screen edge and flies to 50 pixels past the
         // left edge, at a fixed height.
-        UnityEngine.Vector3 pos0 = new UnityEngine.Vector3(UnityEngine.Camera.main.ScreenToWorldPoint(new UnityEngine.Vector3(UnityEngine.Screen.width + 50, 0, 0)).x, -0.4f, 0);
-        UnityEngine.Vector3 pos1 = new UnityEngine.Vector3(UnityEngine.Camera.main.ScreenToWorldPoint(new UnityEngine.Vector3(0-50, 0,0)).x, -0.4f, 0);
-        UnityEngine.GameObject go = UnityEngine.Object.Instantiate(birdPrefab, pos0, UnityEngine.Quaternion.Euler(new UnityEngine.Vector3(0,0,0))) as UnityEngine.GameObject;
+        Vector3 startingPos = new Vector3(Camera.main.ScreenToWorldPoint(new Vector3(Screen.width + 50, 0, 0)).x, -0.4f, 0);
+        Vector3 endingPos = new Vector3(Camera.main.ScreenToWorldPoint(new Vector3(-50, 0,0)).x, -0.4f, 0);
+        GameObject go = Object.Instantiate(birdPrefab, startingPos, Quaternion.Euler(new Vector3(0,0,0))) as GameObject;
 
-        Bird b = (Bird) go.GetComponent<Bird>();
-        b.init(pos0, pos1, monkJumpHolder.transform.position.x,this);
+        Bird b = go.GetComponent<Bird>();
+        b.init(startingPos, endingPos, monkJumpHolder.transform.position.x,this);
 
         birds.Add(b);
     }
@@ -300,8 +299,8 @@ public class StageMountain : StageMaster
     {
         birds.Remove(bird);
 
-        UnityEngine.Object.Destroy(bird.gameObject);
-        UnityEngine.Object.Destroy(bird);
+        Object.Destroy(bird.gameObject);
+        Object.Destroy(bird);
     }
 
     private void removeAllBirds()
@@ -326,7 +325,7 @@ public class StageMountain : StageMaster
         iTween.MoveTo(monkJumpHolder, iTween.Hash("y", (monkJumpHolder.transform.position.y + 0.3),"easeType","easeOutQuad","time",0.15f));
         // This starts after the 0.15 s rise and drops the holder below the screen. Screen height
         // in pixels is divided by 100 to give world units.
-        iTween.MoveTo(monkJumpHolder, iTween.Hash("y", -((UnityEngine.Screen.height + 400)/100),"easeType","easeInQuad","time",0.5, "delay", 0.15f));
+        iTween.MoveTo(monkJumpHolder, iTween.Hash("y", -((Screen.height + 400)/100),"easeType","easeInQuad","time",0.5, "delay", 0.15f));
         iTween.ShakePosition(gameObject ,iTween.Hash("y",0.2,"easeType","linear","time",0.5,"delay",0.75,"onStart","rumbleAnimationPlaying","onCompleteTarget",gameObject));
         return true;
     }
@@ -335,21 +334,21 @@ public class StageMountain : StageMaster
     {
         if (currWindDirId == 0)
         {
-            if (UnityEngine.Random.Range(0f, 1f) > 0.5f)
+            if (Random.Range(0f, 1f) > 0.5f)
                 currWindDirId = 1;
             else
                 currWindDirId = 2;
 
         } else if (currWindDirId == 1)
         {
-            if (UnityEngine.Random.Range(0f, 1f) > 0.5f)
+            if (Random.Range(0f, 1f) > 0.5f)
                 currWindDirId = 0;
             else
                 currWindDirId = 2;
 
         } else if (currWindDirId == 2)
         {
-            if (UnityEngine.Random.Range(0f, 1f) > 0.5f)
+            if (Random.Range(0f, 1f) > 0.5f)
                 currWindDirId = 1;
             else
                 currWindDirId = 0;
@@ -475,19 +474,19 @@ public class StageMountain : StageMaster
 
     private void handleUserInput()
     {
-        if (UnityEngine.Input.touchCount > 0)
+        if (Input.touchCount > 0)
         {
             // A second finger triggers a jump. The first finger still steers on the same frame.
-            if (UnityEngine.Input.touchCount > 1)
+            if (Input.touchCount > 1)
             {
                 monkJump();
             }
 
-            if ((UnityEngine.Input.GetTouch(0).phase == UnityEngine.TouchPhase.Began) ||(UnityEngine.Input.GetTouch(0).phase == UnityEngine.TouchPhase.Moved|| UnityEngine.Input.GetTouch(0).phase == UnityEngine.TouchPhase.Stationary))
+            if ((Input.GetTouch(0).phase == TouchPhase.Began) ||(Input.GetTouch(0).phase == TouchPhase.Moved|| Input.GetTouch(0).phase == TouchPhase.Stationary))
             {
-                UnityEngine.Touch touch = UnityEngine.Input.GetTouch(0);
+                Touch touch = Input.GetTouch(0);
                 // Screen halves choose the side. Only the first touch is read for this.
-                if (touch.position.x < UnityEngine.Screen.width / 2)
+                if (touch.position.x < Screen.width / 2)
                 {
                     leftPressed = true;
                     rightPressed = false;
@@ -546,7 +545,7 @@ public class StageMountain : StageMaster
 
         // Tilt is mapped from 0..360 into -180..180 first, so the sign here tells the lean side. A
         // reading of 350 becomes -10.
-        float returnForce = UnityEngine.Mathf.Abs(monkRotation)/2f;
+        float returnForce = Mathf.Abs(monkRotation)/2f;
 
         if (monkRotation > 0)
         {
@@ -588,7 +587,7 @@ public class StageMountain : StageMaster
         if (monkRotation < 0)
             monkRotation = 360+monkRotation;
 
-        monk.transform.rotation = UnityEngine.Quaternion.Euler(0,0,monkRotation);
+        monk.transform.rotation = Quaternion.Euler(0,0,monkRotation);
 
     }
 
@@ -630,16 +629,16 @@ public class StageMountain : StageMaster
         iTween.Stop(monkJumpHolder);
 
         // Spin 10 degrees past the edge the monk leans towards
-        int spintTiltAmount = monk.transform.eulerAngles.z > 180.0f ? 190 : 170;
+        int fallRotation = monk.transform.eulerAngles.z > 180.0f ? 190 : 170;
 
-        iTween.MoveTo(monkJumpHolder, iTween.Hash("y", -((UnityEngine.Screen.height + 300)/100),"easeType","easeInQuad","time",0.5));
-        iTween.RotateTo(monk, iTween.Hash("z",spintTiltAmount,"easeType","easeInQuad","time",0.5));
+        iTween.MoveTo(monkJumpHolder, iTween.Hash("y", -((Screen.height + 300)/100),"easeType","easeInQuad","time",0.5));
+        iTween.RotateTo(monk, iTween.Hash("z",fallRotation,"easeType","easeInQuad","time",0.5));
         // Used as a delay timer only: after 0.75 s it triggers the camera rumble and the game over
         // sound.
         iTween.MoveTo(gameObject, iTween.Hash("easeType","linear","delay", 0.75,"onStart","rumbleAnimationPlaying","onCompleteTarget",gameObject));
     }
 
-    public override UnityEngine.GameObject getMonk()
+    public override GameObject getMonk()
     {
         return monk;
     }

@@ -225,7 +225,7 @@ public class Tutorial : StageMaster {
 	public override void startGame () {
 		
 		// set timer
-		this.timer = stageTimeTotal;
+		timer = stageTimeTotal;
 		
 		// starting position
 		float offset;
@@ -304,7 +304,7 @@ public class Tutorial : StageMaster {
 	// ---
 	
 	public override void timerUpdate () {
-		this.timer--;
+		timer--;
 	}
 	
 	// ---
@@ -482,10 +482,10 @@ public class Tutorial : StageMaster {
 		// stop jump tween
 		iTween.Stop(monkJumpHolder);
 		// fall
-		int RotOffset = monk.transform.eulerAngles.z > 180 ? 190 : 170;
+		int fallRotation = monk.transform.eulerAngles.z > 180 ? 190 : 170;
 		iTween.MoveTo(monkJumpHolder, iTween.Hash("y", -((Screen.height+300)/100), "easeType", "easeInQuad", "time", 0.5));
 		// rotate
-		iTween.RotateTo(monk, iTween.Hash("z", RotOffset, "easeType", "easeInQuad", "time", 0.5));
+		iTween.RotateTo(monk, iTween.Hash("z", fallRotation, "easeType", "easeInQuad", "time", 0.5));
 		// shake camera
 		iTween.ShakePosition(gameObject, iTween.Hash("y", 0.2, "easeType", "linear", "time", 0.5, "delay", 0.75, "onStart", "rumbleAnimationPlaying", "onCompleteTarget", gameObject));
 	}
