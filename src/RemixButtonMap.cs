@@ -49,8 +49,6 @@ public class RemixButtonMap : MonoBehaviour {
         tempIcon = null;
         scoreText.text = string.Empty;
 
-		Vector2 screenResolution = new Vector2( 1024.0f / Screen.width, Screen.height / 768.0f );
-
 		float guiTextStandardHeight = 367.0f;
 		// Font size scales with screen height against a 367 pixel baseline, e.g. 768 high gives
 		// 768/367 = 2.09, times 8 = 16.7, rounded to 17.

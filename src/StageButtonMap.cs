@@ -45,7 +45,7 @@ public class StageButtonMap : MonoBehaviour {
             shaolin.transform.localScale = new Vector3(1.4f, 1.4f, 1.4f);
 
             if (stageID == 6 || stageID == 7) {
-                base.transform.position = new Vector3(base.transform.position.x - 0.4f, base.transform.position.y, base.transform.position.z);
+                transform.position = new Vector3(transform.position.x - 0.4f, transform.position.y, transform.position.z);
             }
         }
 

@@ -24,12 +24,12 @@ public class StagesPopUp3 : MonoBehaviour {
 	
     public void show () {
         touchEnabled = true;
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
     }
 
     public void hide () {
         touchEnabled = false;
-        base.gameObject.SetActive(false);
+        gameObject.SetActive(false);
     }
 
     void Update () {

@@ -58,7 +58,7 @@ public class StartScreen : MonoBehaviour
 		leaderboardButton = GameObject.Find("leaderboard_button");
 
 		// set size and position of buttons
-		Vector2 sizeFactor = new Vector2(Screen.width/1024f,Screen.height/768f);
+		Vector2 sizeFactor = new Vector2(Screen.width/GlobalData.originScreenWidth,Screen.height/GlobalData.originScreenHeight);
 		if(GlobalData.deviceIsPhone)
 		{
 			// phone
@@ -306,33 +306,32 @@ public class StartScreen : MonoBehaviour
 		if(!touchEnabled)
 			return;
 
-		Vector3 wp;
-		wp = Camera.main.ScreenToWorldPoint(pos);
-		Vector2 p = new Vector2(wp.x,wp.y);
-		Collider2D c = Physics2D.OverlapPoint(p);
-		if((bool)c)
+		Vector3 wp = Camera.main.ScreenToWorldPoint(pos);
+		Vector2 touchPos = new Vector2(wp.x,wp.y);
+		Collider2D hit = Physics2D.OverlapPoint(touchPos);
+		if(hit)
 		{
 			if(phase == TouchPhase.Began)
 			{
-				touchedButton = c.transform.gameObject.name;
+				touchedButton = hit.transform.gameObject.name;
 			}
 
 			// The finger started on one object and ended on another, so any darkened button is
 			// restored.
-			if(phase == TouchPhase.Ended && (touchedButton != c.transform.gameObject.name))
+			if(phase == TouchPhase.Ended && (touchedButton != hit.transform.gameObject.name))
 			{
 				resetButtons();
 			}
-			switch(c.transform.gameObject.name)
+			switch(hit.transform.gameObject.name)
 			{
 				case "play_btn":
 					if(phase == TouchPhase.Began)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
 					}else if(phase == TouchPhase.Ended)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
-						if(touchedButton == c.transform.gameObject.name)
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
+						if(touchedButton == hit.transform.gameObject.name)
 							startGame();
 					}
 				break;
@@ -340,11 +339,11 @@ public class StartScreen : MonoBehaviour
 				case "rate_btn":
 					if(phase == TouchPhase.Began)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
 					}else if(phase == TouchPhase.Ended)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
-						if(touchedButton == c.transform.gameObject.name)
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
+						if(touchedButton == hit.transform.gameObject.name)
 							rate();
 					}
 				break;
@@ -352,11 +351,11 @@ public class StartScreen : MonoBehaviour
 				case "soundOn_btn":
 					if(phase == TouchPhase.Began)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
 					}else if(phase == TouchPhase.Ended)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
-						if(touchedButton == c.transform.gameObject.name)
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
+						if(touchedButton == hit.transform.gameObject.name)
 							muteSound();
 					}
 				break;
@@ -364,11 +363,11 @@ public class StartScreen : MonoBehaviour
 				case "soundOff_btn":
 					if(phase == TouchPhase.Began)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
 					}else if(phase == TouchPhase.Ended)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
-						if(touchedButton == c.transform.gameObject.name)
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
+						if(touchedButton == hit.transform.gameObject.name)
 							unmuteSound();
 					}
 				break;
@@ -376,11 +375,11 @@ public class StartScreen : MonoBehaviour
 				case "share_btn":
 					if(phase == TouchPhase.Began)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
 					}else if(phase == TouchPhase.Ended)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
-						if(touchedButton == c.transform.gameObject.name)
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
+						if(touchedButton == hit.transform.gameObject.name)
 							openShareDialog();
 					}
 				break;
@@ -388,11 +387,11 @@ public class StartScreen : MonoBehaviour
 				case "achievements_btn":
 					if(phase == TouchPhase.Began)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
 					}else if(phase == TouchPhase.Ended)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
-						if(touchedButton == c.transform.gameObject.name)
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
+						if(touchedButton == hit.transform.gameObject.name)
 							showAchievements();
 					}
 				break;
@@ -400,11 +399,11 @@ public class StartScreen : MonoBehaviour
 				case "leaderboard_button":
 					if(phase == TouchPhase.Began)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(0.7F, 0.7F, 0.7F, 1F);
 					}else if(phase == TouchPhase.Ended)
 					{
-						c.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
-						if(touchedButton == c.transform.gameObject.name) {
+						hit.transform.gameObject.GetComponent<SpriteRenderer>().color = new Color(1F, 1F, 1F, 1F);
+						if(touchedButton == hit.transform.gameObject.name) {
 							if(GlobalData.isAmazonStore) {
 
 								// The overlay needs a ready GameCircle session. Otherwise the
@@ -428,7 +427,7 @@ public class StartScreen : MonoBehaviour
 					resetButtons();
 				break;
 			}
-		}else if(!(bool)c){
+		}else if(!hit){
 			resetButtons();
 			// a touch that begins on nothing presses no button
 			if(phase == TouchPhase.Began) touchedButton = "";
