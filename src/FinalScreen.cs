@@ -21,7 +21,7 @@ public class FinalScreen : MonoBehaviour {
 	private GameObject stage6Final_part2;
 	private GameObject stage7Final_part1;
 	private GameObject stage7Final_part2;
-	private GameObject stage8Final_part1;
+	private GameObject stage8Final;
 	private GameObject bgr;
 	
 	// temporary color objects
@@ -64,7 +64,7 @@ public class FinalScreen : MonoBehaviour {
 		stage7Final_part1 = GameObject.Find(name+"/finish_train_part1");
 		stage7Final_part2 = GameObject.Find(name+"/finish_train_part2");
 		
-		stage8Final_part1 = GameObject.Find(name+"/finish_liberty");
+		stage8Final = GameObject.Find(name+"/finish_liberty");
 		
 		bgr = GameObject.Find(name+"/finish_bgr");
 		
@@ -151,9 +151,9 @@ public class FinalScreen : MonoBehaviour {
 			// stage 8
 			case 8:	
 				// set opacity to 1
-				stage8Final_part1.GetComponent<SpriteRenderer>().color = visible;;
+				stage8Final.GetComponent<SpriteRenderer>().color = visible;
 				// fade animation
-				iTween.FadeFrom(stage8Final_part1, iTween.Hash("alpha", 0.0, "easeType", "linear", "time", 0.5));
+				iTween.FadeFrom(stage8Final, iTween.Hash("alpha", 0.0, "easeType", "linear", "time", 0.5));
 				break;
 		}
 		
@@ -188,7 +188,7 @@ public class FinalScreen : MonoBehaviour {
 		iTween.Pause(stage7Final_part1);
 		iTween.Pause(stage7Final_part2);
 		
-		iTween.Pause(stage8Final_part1);
+		iTween.Pause(stage8Final);
 		
 		iTween.Pause(bgr);
 	}
@@ -215,7 +215,7 @@ public class FinalScreen : MonoBehaviour {
 		iTween.Resume(stage7Final_part1);
 		iTween.Resume(stage7Final_part2);
 		
-		iTween.Resume(stage8Final_part1);
+		iTween.Resume(stage8Final);
 		
 		iTween.Resume(bgr);
 	}
@@ -238,7 +238,7 @@ public class FinalScreen : MonoBehaviour {
 		stage6Final_part2.GetComponent<SpriteRenderer>().color = invisible;
 		stage7Final_part1.GetComponent<SpriteRenderer>().color = invisible;
 		stage7Final_part2.GetComponent<SpriteRenderer>().color = invisible;
-		stage8Final_part1.GetComponent<SpriteRenderer>().color = invisible;
+		stage8Final.GetComponent<SpriteRenderer>().color = invisible;
 		
 		bgr.GetComponent<SpriteRenderer>().color = invisible;
 	}

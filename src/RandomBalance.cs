@@ -18,19 +18,19 @@ public class RandomBalance : MonoBehaviour {
 	
 	private void balanceMove(){
 		
-		int f = Random.Range(0, 20);
+		int angle = Random.Range(0, 20);
 		if(direction == 0){
 			direction = 1;
 			
 		} else {
 			direction = 0;
-			f = 360 - f;	
+			angle = 360 - angle;	
 		}
 		
 		float delayTime = Random.Range(0f, 0.7f);
 		 
 		iTween.Stop(gameObject);
-		iTween.RotateTo(gameObject, iTween.Hash("z", f, "easeType", "easeInOutBack", "time", 1.5, "delay", delayTime, "onComplete", "balanceMove", "onCompleteTarget", gameObject)); 
+		iTween.RotateTo(gameObject, iTween.Hash("z", angle, "easeType", "easeInOutBack", "time", 1.5, "delay", delayTime, "onComplete", "balanceMove", "onCompleteTarget", gameObject)); 
 	}
 	
 	// Update is called once per frame

@@ -4,11 +4,6 @@ using UnityEngine;
 
 public class ShipFloat : MonoBehaviour
 {
-    public ShipFloat()
-    {
-		
-    }
-
     void Start()
     {
         startAnimation();
@@ -18,13 +13,13 @@ public class ShipFloat : MonoBehaviour
     void startAnimation()
     {
 
-        float endY = this.gameObject.transform.position.y + 0.15f;
-        float currentY = this.gameObject.transform.position.y;
+        float endY = gameObject.transform.position.y + 0.15f;
+        float currentY = gameObject.transform.position.y;
         // Rises 0.15 units over 2 seconds.
-        iTween.MoveTo(this.gameObject, iTween.Hash("y", endY, "easetype", iTween.EaseType.easeOutQuad, "time", 2f));
+        iTween.MoveTo(gameObject, iTween.Hash("y", endY, "easetype", iTween.EaseType.easeOutQuad, "time", 2f));
         // The 2-second delay starts the fall after the rise, so one cycle is 2 + 2 + 1 = 5
         // seconds.
-        iTween.MoveTo(this.gameObject, iTween.Hash("y",currentY, "easetype", iTween.EaseType.easeOutQuad, "time", 2f, "delay", 2f, "onComplete", "restartDelay", "onCompleteTarget", this.gameObject));
+        iTween.MoveTo(gameObject, iTween.Hash("y",currentY, "easetype", iTween.EaseType.easeOutQuad, "time", 2f, "delay", 2f, "onComplete", "restartDelay", "onCompleteTarget", gameObject));
     }
 
     IEnumerator restartDelay()

@@ -236,7 +236,7 @@ public class StageSumo : StageMaster {
 
 	private void rumbleSumo(){
 		MasterAudio.PlaySound("sumoStomp");
-		((GameCore)GameCore.instance).stageSumoCamera.GetComponent<RumbleCam>().rumbleSumo();
+		GameCore.instance.stageSumoCamera.GetComponent<RumbleCam>().rumbleSumo();
 	}//rumbleSumo
 
 	private void sumoIdle(){
@@ -456,7 +456,7 @@ public class StageSumo : StageMaster {
 	}//monkFall
 
 	private void rumbleAnimationPlaying(){
-		((GameCore)GameCore.instance).stageSumoCamera.GetComponent<RumbleCam>().rumble();
+		GameCore.instance.stageSumoCamera.GetComponent<RumbleCam>().rumble();
 		MasterAudio.PlaySound ("gameover");
 	}
 

@@ -31,7 +31,7 @@ public class StageTrain : StageMaster
     private float windForce;
     private float brakeForce;
     private int changeCounter;
-    private System.Collections.ArrayList trainSignals;
+    private ArrayList trainSignals;
     private int signalCounter;
     private ParallaxElement parallaxCloud1;
     private ParallaxElement parallaxCloud2;
@@ -83,7 +83,7 @@ public class StageTrain : StageMaster
         sparksParticles11 = GameObject.Find(name + "/sparksParticleSystem11").GetComponent<ParticleSystem>();
         sparksParticles12 = GameObject.Find(name + "/sparksParticleSystem12").GetComponent<ParticleSystem>();
 
-        trainSignals = new System.Collections.ArrayList();
+        trainSignals = new ArrayList();
         signalPrefab = (GameObject)Resources.Load("trainSignal");
         monkStartPos = new Vector3(-0.47f, -0.485f, 0f);
         trainSpeed = 5f;
@@ -222,7 +222,7 @@ public class StageTrain : StageMaster
         removeAllSignals();
         // removeAllSignals has already emptied the list, so the fresh list is an empty
         // replacement.
-        trainSignals = new System.Collections.ArrayList();
+        trainSignals = new ArrayList();
         trainSpeed = 8f;
         windForce = 3f;
         parallaxCloud1.changeSpeed(trainSpeed * 0.05f);
@@ -347,7 +347,7 @@ public class StageTrain : StageMaster
         iTween.Stop(monkJumpHolder);
         // The first move is a short 0.15 s hop. The drop waits out that same 0.15 s delay so the
         // two do not overlap.
-        iTween.MoveTo(monkJumpHolder, iTween.Hash("y", monkJumpHolder.transform.position.y + ((double)0.3), "easeType", "easeOutQuad", "time", 0.15f));
+        iTween.MoveTo(monkJumpHolder, iTween.Hash("y", monkJumpHolder.transform.position.y + 0.3, "easeType", "easeOutQuad", "time", 0.15f));
         // Integer division: (Screen.height + 400) / 100 is truncated before it is negated. For
         // example, a height of 1080 gives -14.
         iTween.MoveTo(monkJumpHolder, iTween.Hash("x", -trainSpeed / 4f, "y", -((Screen.height + 400) / 100), "easeType", "easeInQuad", "time", 0.5, "delay", 0.15f));

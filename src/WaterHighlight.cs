@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class WaterHighlight : MonoBehaviour {
 
-	private SpriteRenderer text;
+	private SpriteRenderer spriteRenderer;
 	private float currentTime = 0;
 	private float fadeValue = 1;
 	private float timeItTakesToFade = 3;
@@ -10,7 +10,7 @@ public class WaterHighlight : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		text = GetComponent<SpriteRenderer>();
+		spriteRenderer = GetComponent<SpriteRenderer>();
 
 		// A random starting direction and phase keep several highlights from fading in step.
 		float rand = Random.Range(0, 1f);
@@ -18,17 +18,17 @@ public class WaterHighlight : MonoBehaviour {
 		if(rand > .5f)
 		{
 			isFadingIn = false;
-			text.color = new Color(1, 1, 1, 1);
+			spriteRenderer.color = new Color(1, 1, 1, 1);
 		}
 		else
 		{
 			isFadingIn = true;
-			text.color = new Color(1, 1, 1, 0);
+			spriteRenderer.color = new Color(1, 1, 1, 0);
 		}
 
 		// A start time of up to 3 seconds covers the whole 3 second fade, so the first cycle can
 		// begin anywhere along it.
-		currentTime = Random.Range(0, 3f);
+		currentTime = Random.Range(0, timeItTakesToFade);
 	}
 	
 	void Update () {
@@ -40,7 +40,7 @@ public class WaterHighlight : MonoBehaviour {
 			if(currentTime <= timeItTakesToFade)
 			{
 				fadeValue = 1 - (currentTime / timeItTakesToFade);
-				text.color = new Color(1, 1, 1, fadeValue);
+				spriteRenderer.color = new Color(1, 1, 1, fadeValue);
 			}
 			else{
 				isFadingIn = true;
@@ -54,7 +54,7 @@ public class WaterHighlight : MonoBehaviour {
 			if(currentTime <= timeItTakesToFade)
 			{
 				fadeValue = currentTime / timeItTakesToFade;
-				text.color = new Color(1, 1, 1, fadeValue);
+				spriteRenderer.color = new Color(1, 1, 1, fadeValue);
 			}
 			else{
 				isFadingIn = false;
