@@ -1,5 +1,5 @@
 // Stand-in for the Unity 4 engine (no engine can be had here): the vectors, rotations, colours and
-// maths that the game's scripts use. Random is seedable (Random.seed) so that runs and tests repeat.
+// maths that the game's scripts use. Random starts from a fixed seed so that runs and tests repeat.
 using System;
 
 namespace UnityEngine
@@ -112,9 +112,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random generator = new System.Random(0);
-
-        /// <summary>Starts the sequence anew from this seed.</summary>
-        public static int seed { set { generator = new System.Random(value); } }
 
         /// <summary>min included, max excluded.</summary>
         public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }
